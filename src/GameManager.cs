@@ -1,6 +1,5 @@
 using UnityEngine;
 using Virtualis.Device.Platform;
-using Virtualis.Device.Electronic;
 
 /// <summary>
 /// Singleton that drives each frame: the player moves first, then the world updates; recentring,

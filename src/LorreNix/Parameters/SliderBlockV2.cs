@@ -36,7 +36,7 @@ namespace LorreNix.Parameters
                 // This listener runs after ApplySliderParameters. That call may already have
                 // raised OnValueChanged through the UI slider callback, so listeners can see the
                 // change twice.
-                this.OnValueChanged.Invoke(value);
+                this.OnValueChanged.Invoke(this.value);
             }
         }
 
