@@ -85,6 +85,10 @@ public class GPV3Integration : MonoBehaviour
 				Variables.Instance.SessionDuration = sessionDuration;
 			}
 			Variables.Instance.ScreenMode = screenMode;
+			if (screenMode)
+			{
+				GameManager.Instance.SetupCameraFromScreenMode();
+			}
 			ProjectUIManager.Instance.UpdateSessionTimeLabel();
 		}
 		catch (UnityException exception)

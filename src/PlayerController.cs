@@ -65,7 +65,10 @@ public class PlayerController : MonoBehaviour
 	{
 		UpdatePlayerSpeed();
 
-		ProcessStaticVRInputs();
+		if (!ProcessKeyboardInputs())
+		{
+			ProcessStaticVRInputs();
+		}
 		UpdatePlayerPos();
 	}
 

@@ -46,10 +46,10 @@ public class ProjectInputsManager : MonoBehaviour
 		else if (Input.anyKey
 			&& (Time.time - _lastPressedTime >= _delay))
 		{
+			// Advancing by the delay just waited rather than resetting to now keeps repeats from
+			// drifting.
+			_lastPressedTime += _delay;
 			_delay = _repetitionDelay;
-			// Advancing by one step rather than resetting to now lets repeats catch up over the
-			// following frames without drifting.
-			_lastPressedTime += _repetitionDelay;
 			ExecuteMethodsWhenActivationKeysArePressed();
 		}
 	}
