@@ -65,7 +65,7 @@ public static class Program
                 FrameLoop.Run(seconds);
                 break;
             case "dump":
-                Dump((scene ?? _scene).transform, argument, 0);
+                Dump((scene ?? _scene).transform, argument == null ? null : line.Substring(line.IndexOf(argument)), 0);
                 break;
             default:
                 Console.WriteLine($"Unknown command: {line}");

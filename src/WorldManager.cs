@@ -105,10 +105,6 @@ public class WorldManager : MonoBehaviour
 
     public void SetFarPlanesActivationState(bool value)
     {
-        // When far planes are turned off globally, this never activates them.
-        if (!GameManager.Instance.FarPlanesAreActivated)
-            return;
-
         if (_frontPlane != null)
             _frontPlane.SetActive(value);
 
