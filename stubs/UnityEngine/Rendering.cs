@@ -169,7 +169,6 @@ namespace UnityEngine
     {
         private bool _isPlaying;
 
-        public bool isPlaying => _isPlaying;
         public int particleCount => _isPlaying ? 1 : 0;
         public TriggerModule trigger => new TriggerModule();
 
