@@ -250,7 +250,7 @@ public static class SessionScene
     /// <summary>
     /// Sets serialized fields by name, as the inspector does: name, value, name, value...
     /// </summary>
-    private static void Set(object target, params object[] fields)
+    public static void Set(object target, params object[] fields)
     {
         for (int i = 0; i < fields.Length; i += 2)
         {

@@ -85,26 +85,12 @@ public static class Game
         return null;
     }
 
-    public static T Get<T>(object target, string field) => (T)FindField(target.GetType(), field).GetValue(target);
-
-    public static void Set(object target, string field, object value) => FindField(target.GetType(), field).SetValue(target, value);
-
     /// <summary>
     /// Calls a private method as the engine or the inspector would.
     /// </summary>
     public static object Call(object target, string method, params object[] arguments)
     {
         return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target, arguments);
-    }
-
-    private static FieldInfo FindField(Type type, string field)
-    {
-        FieldInfo found = null;
-        for (; found == null && type != null; type = type.BaseType)
-        {
-            found = type.GetField(field, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-        }
-        return found;
     }
 
     private static string Capture(Action action)

@@ -14,10 +14,7 @@ public class ParameterTests
         Slider slider = gameObject.AddComponent<Slider>();
         Text text = gameObject.AddComponent<Text>();
         SliderBlockV2 block = gameObject.AddComponent<SliderBlockV2>();
-        foreach ((string field, object fieldValue) in new (string, object)[] { ("min", min), ("max", max), ("discreteStep", step), ("value", value), ("suffixe", suffixe), ("format", "F1"), ("slider_AttachedSlider", slider), ("text_AttachedText", text) })
-        {
-            Game.Set(block, field, fieldValue);
-        }
+        SessionScene.Set(block, "min", min, "max", max, "discreteStep", step, "value", value, "suffixe", suffixe, "format", "F1", "slider_AttachedSlider", slider, "text_AttachedText", text);
         gameObject.SetActive(true);
         return (block, slider, text);
     }

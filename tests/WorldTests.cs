@@ -108,7 +108,7 @@ public class WorldTests
     public void ShelfFillingChangesAreSpreadOverFramesByTheArticleBudget()
     {
         Game.Play();
-        Game.Set(GameManager.Instance, "_articlesToUpdatePerFrame", 3);
+        SessionScene.Set(GameManager.Instance, "_articlesToUpdatePerFrame", 3);
         GameObject[] chunks = Chunks().Where(chunk => chunk.activeInHierarchy).ToArray();
         int Active(GameObject chunk) => chunk.GetComponentsInChildren<Transform>().Count(item => item.parent.name == "Articles" || item.parent.name == "Discount Signs");
 
@@ -175,7 +175,7 @@ public class WorldTests
 
         renderers[0].enabled = true;
         LODComponent uncullable = lod.AddComponent<LODComponent>();
-        Game.Set(uncullable, "_cullable", false);
+        SessionScene.Set(uncullable, "_cullable", false);
         uncullable.Init(LOD.Culled);
         Assert.True(Shown(lod, 1) && !Shown(lod, 0));
     }
@@ -190,11 +190,11 @@ public class WorldTests
         Assert.Equal(PlayerController.Instance.PlayerPos.z - 101f, back.transform.position.z, 3);
         Assert.Equal(RenderSettings.fogColor, front.GetComponent<MeshRenderer>().material.color);
 
-        Game.Set(GameManager.Instance, "_activateFarPlanes", false);
+        SessionScene.Set(GameManager.Instance, "_activateFarPlanes", false);
         Game.Call(GameManager.Instance, "OnValidate");
         Game.Run("wait 0.02");
         Assert.False(front.activeSelf || back.activeSelf);
-        Game.Set(GameManager.Instance, "_activateFarPlanes", true);
+        SessionScene.Set(GameManager.Instance, "_activateFarPlanes", true);
         Game.Call(GameManager.Instance, "OnValidate");
         Game.Run("wait 0.02");
         Assert.True(front.activeSelf && back.activeSelf);
@@ -219,16 +219,16 @@ public class WorldTests
         ObjectFilter filter = Game.Find("Object Filter").GetComponent<ObjectFilter>();
         GameObject doors = Game.Find("Doors"), desks = Game.Find("Cash Desks"), trolleys = Game.Find("Trolleys");
 
-        Game.Set(filter, "_maxTriangles", 30);
+        SessionScene.Set(filter, "_maxTriangles", 30);
         Game.Call(filter, "OnValidate");
         Assert.True(doors.activeSelf && trolleys.activeSelf);
         Assert.False(desks.activeSelf);
-        Game.Set(filter, "_maxTriangles", 12);
+        SessionScene.Set(filter, "_maxTriangles", 12);
         Game.Call(filter, "OnValidate");
         Assert.False(trolleys.activeSelf);
         Assert.True(doors.activeSelf);
 
-        Game.Set(filter, "_maxTriangles", 100);
+        SessionScene.Set(filter, "_maxTriangles", 100);
         Game.Call(filter, "OnValidate");
         Assert.True(doors.activeSelf && trolleys.activeSelf && desks.activeSelf);
     }

@@ -46,21 +46,9 @@ namespace UnityEngine
             _frameCount++;
             Input.NextFrame();
             RunStarts();
-            foreach (MonoBehaviour behaviour in _behaviours.ToArray())
-            {
-                if (IsRunning(behaviour))
-                {
-                    Call(behaviour, "Update");
-                }
-            }
+            CallRunning("Update");
             RunCoroutines(false);
-            foreach (MonoBehaviour behaviour in _behaviours.ToArray())
-            {
-                if (IsRunning(behaviour))
-                {
-                    Call(behaviour, "LateUpdate");
-                }
-            }
+            CallRunning("LateUpdate");
             RunCoroutines(true);
             foreach (Object obj in _toDestroy.ToArray())
             {
@@ -133,7 +121,19 @@ namespace UnityEngine
             return coroutine;
         }
 
-        private static bool IsRunning(MonoBehaviour behaviour) => behaviour._started && !behaviour._destroyed && behaviour.isActiveAndEnabled;
+        /// <summary>
+        /// Calls the method on each started, enabled behaviour of an active object.
+        /// </summary>
+        private static void CallRunning(string methodName)
+        {
+            foreach (MonoBehaviour behaviour in _behaviours.ToArray())
+            {
+                if (behaviour._started && !behaviour._destroyed && behaviour.isActiveAndEnabled)
+                {
+                    Call(behaviour, methodName);
+                }
+            }
+        }
 
         /// <summary>
         /// Starts run until none is pending, so objects made by a Start also start this frame.

@@ -52,7 +52,7 @@ namespace UnityEngine
                 {
                     value = Array.CreateInstance(type.GetElementType(), 0);
                 }
-                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                else if (IsList(type))
                 {
                     value = Activator.CreateInstance(type);
                 }
@@ -108,7 +108,7 @@ namespace UnityEngine
                         arrayCopy.SetValue(Copy(array.GetValue(i), clones), i);
                     }
                     return arrayCopy;
-                case IList list when value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>):
+                case IList list when IsList(value.GetType()):
                     IList listCopy = (IList)Activator.CreateInstance(value.GetType());
                     foreach (object item in list)
                     {
@@ -141,6 +141,8 @@ namespace UnityEngine
                 }
             }
         }
+
+        private static bool IsList(Type type) => type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>);
 
         private static bool IsSerializableClass(Type type)
         {
