@@ -142,6 +142,15 @@ public class Checkpoint : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        // Frees the texture that CheckpointsManager rendered for this banner alone.
+        if (_banner.GetComponent<SkinnedMeshRenderer>().material.mainTexture is RenderTexture bannerTexture)
+        {
+            bannerTexture.Release();
+        }
+    }
+
     private float NormalizeVolume(float distanceToSource)
     {
         // Linear in distance: about 0.11 at 0 and 1.0 at 50, since 0.017777778 × 50 + 10/90 = 1.

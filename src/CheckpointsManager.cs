@@ -186,6 +186,8 @@ public class CheckpointsManager : MonoBehaviour
             break;
         }
 
+        // Records the dominant channel, the one at full value, for the next banner.
+        _lastCheckpointColor = color.r == 1f ? 0 : (color.g == 1f ? 1 : 2);
         return color;
     }
 }

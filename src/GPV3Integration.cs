@@ -110,7 +110,7 @@ public class GPV3Integration : MonoBehaviour
 			Variables.Instance.CartHeight = GPv3.GetParameter<int>("cart_height");
 			Variables.Instance.ObstaclesAreActivated = GPv3.GetParameter<bool>("obstacles");
 			Variables.Instance.ObstacleSpacing = GPv3.GetParameter<int>("obstacle_spacing");
-			Variables.Instance.ShelfFillingCoef = GPv3.GetParameter<int>("shelf_filling");
+			Variables.Instance.ShelfFillingCoef = GPv3.GetParameter<int>("shelf_filling") / 100f;
 			Variables.Instance.TilesScaleCoef = GPv3.GetParameter<float>("tiles_scale");
 			Variables.Instance.SimplifiedEnvironmentIsActivated = GPv3.GetParameter<bool>("simplified_environment");
 		}

@@ -22,7 +22,8 @@ public class ObjectFilter : MonoBehaviour
 
     void Start()
     {
-        _lastMaxTriangles = _maxTriangles;
+        // Everything starts shown, as if under no cap, so the first update hides what is above it.
+        _lastMaxTriangles = int.MaxValue;
 
         // Ajout des éléments des parents listés.
         foreach (GameObject parent in _parentsToScan)
@@ -70,7 +71,7 @@ public class ObjectFilter : MonoBehaviour
         if (_lastMaxTriangles > _maxTriangles)  // Désactivations
         {
 
-            do
+            while (_currentActivatedListIndex != -1)
             {
                 CustomPrefab customPrefab = _sceneGameObjects[_currentActivatedListIndex];
                 if (customPrefab.Triangles <= _maxTriangles)
@@ -79,19 +80,19 @@ public class ObjectFilter : MonoBehaviour
                 }
                 customPrefab.GameObject.SetActive(false);
                 _currentActivatedListIndex--;
-            } while (_currentActivatedListIndex != -1);
+            }
 
             _lastMaxTriangles = _maxTriangles;
         }
         else if (_lastMaxTriangles < _maxTriangles)  // Réactivations
         {
 
-            // Shows the next object up only while it is strictly under the cap, so one with
-            // exactly the cap stays hidden.
+            // Shows the next object up while it is within the cap, so one with exactly the cap is
+            // shown, as when lowering.
             while (_currentActivatedListIndex != _sceneGameObjects.Count - 1)
             {
                 CustomPrefab customPrefab = _sceneGameObjects[_currentActivatedListIndex + 1];
-                if (customPrefab.Triangles >= _maxTriangles)
+                if (customPrefab.Triangles > _maxTriangles)
                 {
                     break;
                 }

@@ -83,7 +83,7 @@ public class Obstacle : MonoBehaviour
 			}
 			else
 			{
-				break;
+				i++;
 			}
 		} while (i < _frontObstacles.Count);
 	}

@@ -267,7 +267,7 @@ public class Region : MonoBehaviour
                 return;
             }
 
-            // Unlike the other removal paths, no reference is removed here.
+            gameObject.GetComponent<Obstacle>().RemoveReference();
             WorldManager.Instance.ObstaclesPoolManager.PushBack(gameObject);
         }
     }

@@ -32,8 +32,7 @@ public class Variables : MonoBehaviour
         get => ProjectUIManager.Instance.SpeedSlider.Value / 3.6f;
         set
         {
-            // The raw value is written unconverted, as for the km/h setter below.
-            ProjectUIManager.Instance.SpeedSlider.RawValue = value;
+            ProjectUIManager.Instance.SpeedSlider.RawValue = value * 3.6f;
             GPV3Integration.Instance.HasUpdatedParameters = true; // doesn't need to be sent immediately as soon as it updates
         }
     }
@@ -103,7 +102,7 @@ public class Variables : MonoBehaviour
         get => ProjectUIManager.Instance.ShelfFillingSlider.Value / 100;
         set
         {
-            ProjectUIManager.Instance.ShelfFillingSlider.RawValue = value;
+            ProjectUIManager.Instance.ShelfFillingSlider.RawValue = value * 100;
             GPV3Integration.Instance.HasUpdatedParameters = true; // doesn't need to be sent immediately as soon as it updates
         }
     }

@@ -111,11 +111,12 @@ public class ParameterTests
         FrameLoop.Step();
 
         Assert.Equal(new[] { "Easy", "Hard" }, dropdown.options.Select(option => option.text));
-        Assert.Equal(0, ParametersManager.GetParameter_Dropdown("level").value);
-        ParametersManager.GetParameter_Dropdown("level").value = 1;
-        FrameLoop.Step();
+        Assert.Equal(1, ParametersManager.GetParameter_Dropdown("level").value);
         Assert.Equal(1, dropdown.value);
-        Assert.Equal(new List<int> { 0, 1 }, levels);
+        ParametersManager.GetParameter_Dropdown("level").value = 0;
+        FrameLoop.Step();
+        Assert.Equal(0, dropdown.value);
+        Assert.Equal(new List<int> { 1, 0 }, levels);
 
         Assert.Equal("4.0 %", sliderBlock.Text_AttachedText.text);
         Assert.Equal(8f, sliderBlock.Slider_AttachedSlider.value);

@@ -40,6 +40,11 @@ public class SessionTests
         Game.Run("set speed 8", "set SESSION_DURATION 10", "update");
         Assert.Equal(8f, Variables.Instance.TargetSpeedKmph);
         Assert.Equal(60, Variables.Instance.SessionDuration);
+
+        Variables.Instance.TargetSpeedMps = 2.5f;
+        Variables.Instance.ShelfFillingCoef = 0.5f;
+        Assert.Equal(9f, Variables.Instance.TargetSpeedKmph);
+        Assert.Equal(0.5f, Variables.Instance.ShelfFillingCoef);
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -65,6 +66,19 @@ public class WorldTests
         Game.Run("wait 0.1");
         Assert.Equal(1, Results.Instance.AvoidedObstacles);
         Assert.Equal(2, Results.Instance.TotalObstacles);
+
+        // One in range in another lane does not hide the next one, in the player's lane.
+        Transform third = obstacles.GetChild(1), fourth = Game.Find("Obstacles", Game.Find("Region 2")).transform.GetChild(0);
+        third.position = new Vector3(4f, 0f, 3f);
+        fourth.position = new Vector3(0f, 0f, 4f);
+        Game.Run("wait 0.1");
+        Assert.True(Game.Find("Warning Sign", fourth.gameObject).activeSelf);
+
+        // One left behind the back edge goes back to the pool uncounted.
+        second.position = third.position = new Vector3(0f, 0f, -200f);
+        Game.Run("wait 0.1");
+        Assert.Equal("Obstacles Pool", third.parent.name);
+        Assert.Equal(2, Results.Instance.TotalObstacles);
     }
 
     [Fact]
@@ -83,6 +97,12 @@ public class WorldTests
         Assert.Contains("plays 'Passed Checkpoint Animation'", output);
         Assert.True(Game.Find("Banner", Game.Find("Region 1")).GetComponent<Cloth>().enabled);
         Assert.Equal(1, GPv3.Results["checkpoints"]);
+
+        RenderTexture texture = (RenderTexture)Game.Find("Banner", Game.Find("Region 1")).GetComponent<SkinnedMeshRenderer>().material.mainTexture;
+        PlayerController.Instance.transform.position = new Vector3(0f, 0f, 160f);
+        Game.Run("wait 0.1");
+        Assert.Null(Game.Find("Region 1"));
+        Assert.False(texture.IsCreated());
     }
 
     [Fact]
@@ -228,9 +248,22 @@ public class WorldTests
         Assert.False(trolleys.activeSelf);
         Assert.True(doors.activeSelf);
 
+        SessionScene.Set(filter, "_maxTriangles", 5);
+        Game.Call(filter, "OnValidate");
+        SessionScene.Set(filter, "_maxTriangles", 3);
+        Game.Call(filter, "OnValidate");
+        Assert.False(doors.activeSelf);
+
         SessionScene.Set(filter, "_maxTriangles", 100);
         Game.Call(filter, "OnValidate");
         Assert.True(doors.activeSelf && trolleys.activeSelf && desks.activeSelf);
+
+        // A cap set before Start applies at once.
+        ObjectFilter capped = new GameObject("Capped Filter").AddComponent<ObjectFilter>();
+        SessionScene.Set(capped, "_maxTriangles", 20, "_parentsToScan", new List<GameObject> { Game.Find("Entry") });
+        Game.Run("wait 0.02");
+        Assert.True(doors.activeSelf);
+        Assert.False(trolleys.activeSelf || desks.activeSelf);
     }
 
     [Fact]

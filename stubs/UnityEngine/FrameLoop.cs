@@ -246,6 +246,13 @@ namespace UnityEngine
             obj._destroyed = true;
             if (obj is GameObject gameObject)
             {
+                foreach (Component component in gameObject.Components.ToArray())
+                {
+                    if (component is MonoBehaviour behaviour && behaviour._awoken)
+                    {
+                        Call(behaviour, "OnDestroy");
+                    }
+                }
                 foreach (Transform child in gameObject.transform)
                 {
                     DestroyNow(child.gameObject);

@@ -30,6 +30,15 @@ namespace UnityEngine
         public RenderTexture(RenderTexture source) : this(source.width, source.height, source.depth)
         {
         }
+
+        private bool _released;
+
+        /// <summary>
+        /// A stand-in texture holds nothing; this only tells whether it was released.
+        /// </summary>
+        public bool IsCreated() => !_released;
+
+        public void Release() => _released = true;
     }
 
     public class Material : Object

@@ -248,13 +248,15 @@ namespace LorreNix.Parameters
                 // Options are built in the current language only once, at Start. A later language
                 // switch does not rebuild them.
                 Dropdown_AttachedDropdown.AddOptions(dropdownParameter.GetDropdownOptions(I2.Loc.LocalizationManager.CurrentLanguage).ToList());
+                // The UI counts as seen, so the first Update shows the stored value.
+                last_dropdownValue = Dropdown_AttachedDropdown.value;
             }
         }
 
         void Update()
         {
             // The -1 sentinel forces a sync on the first Update. The dropdown side is checked
-            // first, so on that first frame the UI value wins.
+            // first, so on that first frame the UI value wins, unless the manager holds the value.
             if (last_dropdownValue == -1 || last_dropdownValue != Dropdown_AttachedDropdown.value)
             {
                 // Change the parameter value to the new value of dropdown
@@ -563,7 +565,7 @@ namespace LorreNix.Parameters
             Slider_AttachedSlider.value = sliderParameter.DiscreteSteps ? (value / sliderParameter.Coefficient) : value;
 
             last_paramValue = sliderParameter.Value;
-            last_sliderValue = Slider_AttachedSlider.value;
+            last_sliderValue = sliderParameter.Value;
 
             Text_AttachedText.text = GetText();
         }
@@ -668,7 +670,7 @@ namespace LorreNix.Parameters
             Slider_AttachedSlider.value = sliderParameter.DiscreteSteps ? (value / sliderParameter.Coefficient) : value;
 
             last_paramValue = sliderParameter.Value;
-            last_sliderValue = Slider_AttachedSlider.value;
+            last_sliderValue = sliderParameter.Value;
 
             blockEventEmission = false;
             OnValueChanged.Invoke(sliderParameter.Value);
