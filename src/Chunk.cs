@@ -226,7 +226,7 @@ public class Chunk : MonoBehaviour
         {
             // When the budget runs out, this records the fill actually reached so UpdateChunk
             // tries again next frame.
-            _localShelfFillingCoef = (float)(_propsListIndex + 1) / (float)_shelfItems.Count;
+            _localShelfFillingCoef = (float)(_propsListIndex + 1) / _shelfItems.Count;
         }
     }
 }

@@ -41,14 +41,14 @@ public class GPV3Integration : MonoBehaviour
 	public void SendParametersIfNeeded()
 	{
 		GPv3.SetParameter("speed", (int)Variables.Instance.TargetSpeedKmph);
-		GPv3.SetParameter("cart", (bool)Variables.Instance.ShowCart);
+		GPv3.SetParameter("cart", Variables.Instance.ShowCart);
 		GPv3.SetParameter("cart_height", (int)Variables.Instance.CartHeight);
-		GPv3.SetParameter("obstacles", (bool)Variables.Instance.ObstaclesAreActivated);
+		GPv3.SetParameter("obstacles", Variables.Instance.ObstaclesAreActivated);
 		GPv3.SetParameter("obstacle_spacing", (int)Variables.Instance.ObstacleSpacing);
 		// Sent as a truncated integer percentage: 0.357 becomes 35.
 		GPv3.SetParameter("shelf_filling", (int)(Variables.Instance.ShelfFillingCoef * 100f));
-		GPv3.SetParameter("tiles_scale", (float)Variables.Instance.TilesScaleCoef);
-		GPv3.SetParameter("simplified_environment", (bool)Variables.Instance.SimplifiedEnvironmentIsActivated);
+		GPv3.SetParameter("tiles_scale", Variables.Instance.TilesScaleCoef);
+		GPv3.SetParameter("simplified_environment", Variables.Instance.SimplifiedEnvironmentIsActivated);
 
 		Communication.UpdateAllParameters();
 		// Clearing the flag means LateUpdate sends again only after something sets it.
@@ -58,10 +58,10 @@ public class GPV3Integration : MonoBehaviour
 	public void SendResultsIfNeeded()
 	{
 		GPv3.SetResult("traveled_distance", (int)Results.Instance.TraveledDistance);
-		GPv3.SetResult("average_speed", (float)Results.Instance.AverageSpeed);
-		GPv3.SetResult("avoided_obstacles", (int)Results.Instance.AvoidedObstacles);
-		GPv3.SetResult("total_obstacles", (int)Results.Instance.TotalObstacles);
-		GPv3.SetResult("checkpoints", (int)Results.Instance.PassedCheckpoints);
+		GPv3.SetResult("average_speed", Results.Instance.AverageSpeed);
+		GPv3.SetResult("avoided_obstacles", Results.Instance.AvoidedObstacles);
+		GPv3.SetResult("total_obstacles", Results.Instance.TotalObstacles);
+		GPv3.SetResult("checkpoints", Results.Instance.PassedCheckpoints);
 		Communication.UpdateAllResults();
 		HasUpdatedResults = false;
 	}

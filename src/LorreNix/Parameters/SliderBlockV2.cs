@@ -198,7 +198,7 @@ namespace LorreNix.Parameters
             CheckIsFilledCorrectly();
             // The listener must be registered before ApplySliderParameters. Without it, the value
             // changes made there would never be read back into the value field and the text.
-            this.slider_AttachedSlider.onValueChanged.AddListener(new UnityAction<float>(OnAttachedSliderValueChanged));
+            this.slider_AttachedSlider.onValueChanged.AddListener(OnAttachedSliderValueChanged);
             ApplySliderParameters();
             this.allowEventEmission = true;
         }
