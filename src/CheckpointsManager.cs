@@ -25,11 +25,11 @@ public class CheckpointsManager : MonoBehaviour
     /// Both distances stay 0 until UpdateCheckpointsActivationDistances runs, so until then a
     /// checkpoint activates only once the player reaches its z.
     /// </summary>
-    private float _checkpointsConfettisLauncingSoundDistance = 0;
+    private float _checkpointsConfettisLaunchingSoundDistance = 0;
     private float _checkpointsActivationDistance = 0;
 
     public static CheckpointsManager Instance => _instance;
-    public float CheckpointsConfettisLaunchingSoundDistance => _checkpointsConfettisLauncingSoundDistance;
+    public float CheckpointsConfettisLaunchingSoundDistance => _checkpointsConfettisLaunchingSoundDistance;
     public float CheckpointsActivationDistance => _checkpointsActivationDistance;
 
     void Awake()
@@ -63,7 +63,7 @@ public class CheckpointsManager : MonoBehaviour
         var averageSpeed = (((PlayerController.Instance.RealSpeed + Variables.Instance.TargetSpeedMps) * 3.6f) / 2);
         // At 9, the sound distance is about 18.4 and the activation distance about 17.1, so the
         // sound starts slightly sooner.
-        _checkpointsConfettisLauncingSoundDistance = 4.6885f * Mathf.Pow(averageSpeed, 0.6233f);
+        _checkpointsConfettisLaunchingSoundDistance = 4.6885f * Mathf.Pow(averageSpeed, 0.6233f);
         _checkpointsActivationDistance = 4.6078f * Mathf.Pow(averageSpeed, 0.5954f);
     }
 
@@ -95,10 +95,10 @@ public class CheckpointsManager : MonoBehaviour
         }
     }
 
-    private float CalculateCheckpointZ(Region regionManager)
+    private float CalculateCheckpointZ(Region region)
     {
-        var regionStart = regionManager.transform.position.z;
-        var regionLength = regionManager.RegionLength;
+        var regionStart = region.transform.position.z;
+        var regionLength = region.RegionLength;
 
         // Offset 0.51 back from the region's end; RenderBannerTexture adds it back so the distance
         // is measured to the end itself.

@@ -129,9 +129,9 @@ public class Obstacle : MonoBehaviour
 		float animationDuration = 0.25f;
 		Vector3 initScale = transform.localScale;
 		CoroutineManager.Instance.ScaleDownObject(gameObject, animationDuration);
-		// Waits for the shrink plus the padding (0.35 s) before restoring the scale and returning
-		// the obstacle to the pool.
-		CoroutineManager.Instance.StartCoroutine(CoroutineManager.Instance.WaitFor(animationDuration + _warningSignPadding, (() =>
+		// Waits for the shrink plus 0.1 s (0.35 s) before restoring the scale and returning the
+		// obstacle to the pool.
+		CoroutineManager.Instance.StartCoroutine(CoroutineManager.Instance.WaitFor(animationDuration + 0.1f, (() =>
 		{
 			transform.localScale = initScale;
 			_isBeingRemoved = false;

@@ -160,7 +160,7 @@ public class PlayerController : MonoBehaviour
 
 		if (_playerCart == null)
 		{
-			_playerFrontZ = PlayerPos.z + _pauseSpeedUpdateMultiplier;
+			_playerFrontZ = PlayerPos.z + 0.2f;
 		}
 		else
 		{
