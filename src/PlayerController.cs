@@ -188,7 +188,7 @@ public class PlayerController : MonoBehaviour
 		// multiplier gives 0.4 and the normal one 0.1. Deceleration clamps only at 0, while
 		// acceleration clamps at the target.
 		float modifier = _realSpeed * _speedUpdateMultiplier;
-		float rate = Mathf.Max(_normalSpeedUpdateMultiplier, modifier);
+		float rate = Mathf.Max(0.05f, modifier);
 		if (_realSpeed > targetSpeed)
 		{
 			_realSpeed -= rate;
