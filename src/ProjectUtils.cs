@@ -84,12 +84,12 @@ public static class ProjectUtils
         xMin = gameObject.transform.position.x - gameObjectAdditionalData.HalfSize.x;
         // The player's right edge is compared to the object's left edge, and the player's left
         // edge to the object's right edge below.
-        playerXMin = playerPos.x + PlayerController.Instance.PlayerHalfWidth;
-        if (xMin > playerXMin) { return false; }
+        playerXMax = playerPos.x + PlayerController.Instance.PlayerHalfWidth;
+        if (xMin > playerXMax) { return false; }
 
         xMax = gameObject.transform.position.x + gameObjectAdditionalData.HalfSize.x;
-        playerXMax = playerPos.x - PlayerController.Instance.PlayerHalfWidth;
-        if (xMax < playerXMax) { return false; }
+        playerXMin = playerPos.x - PlayerController.Instance.PlayerHalfWidth;
+        if (xMax < playerXMin) { return false; }
 
         return true;
     }
