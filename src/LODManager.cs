@@ -28,16 +28,16 @@ public class LODManager : MonoBehaviour
 
 	private void Update()
 	{
-		LOD currentLod = CalculateTargetLod(CalculateDistanceToChunk());
-		if (currentLod == _currentLod)
+		LOD targetLod = CalculateTargetLod(CalculateDistanceToChunk());
+		if (targetLod == _currentLod)
 		{
 			return;
 		}
 		foreach (LODComponent lodComponent in _lodComponents)
 		{
-			lodComponent.SwitchLod(_currentLod, currentLod);
+			lodComponent.SwitchLod(_currentLod, targetLod);
 		}
-		_currentLod = currentLod;
+		_currentLod = targetLod;
 	}
 
 	private float CalculateDistanceToChunk()
