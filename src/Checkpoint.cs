@@ -35,9 +35,9 @@ public class Checkpoint : MonoBehaviour
             GameObject child = CPS.gameObject;
             child.transform.position += new Vector3(0, Random.Range(0.1f, 1.5f), 0);
 
-            ParticleSystem CPSPS = child.GetComponent<ParticleSystem>();
-            CPSPS.Stop();
-            CPSPS.trigger.SetCollider(0, _ground.transform);
+            ParticleSystem confettiSystem = child.GetComponent<ParticleSystem>();
+            confettiSystem.Stop();
+            confettiSystem.trigger.SetCollider(0, _ground.transform);
         }
     }
 
@@ -93,9 +93,9 @@ public class Checkpoint : MonoBehaviour
 
         foreach (Transform CPS in _CPSParent.transform)
         {
-            ParticleSystem CPSPS = CPS.gameObject.GetComponent<ParticleSystem>();
-            _CPSList.Add(CPSPS);
-            CPSPS.Play();
+            ParticleSystem confettiSystem = CPS.gameObject.GetComponent<ParticleSystem>();
+            _CPSList.Add(confettiSystem);
+            confettiSystem.Play();
         }
     }
 

@@ -70,12 +70,12 @@ public class PoolManager : MonoBehaviour
 		Vector3 size = _sizes[randomIndex];
 
 		GameObject instance = Instantiate(prefab, transform);
-		GameObjectAdditionalData GOAD = instance.AddComponent<GameObjectAdditionalData>().InitializeWith(size);
+		GameObjectAdditionalData goad = instance.AddComponent<GameObjectAdditionalData>().InitializeWith(size);
 
 		switch (_instanceType)
 		{
 			case InstanceType.Chunk:
-				instance.GetComponent<Chunk>().SetGoad(GOAD);
+				instance.GetComponent<Chunk>().SetGoad(goad);
 				break;
 			case InstanceType.Obstacle:
 				instance.AddComponent<Obstacle>().Init();
