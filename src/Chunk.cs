@@ -200,13 +200,13 @@ public class Chunk : MonoBehaviour
 
         // Index of the last item to keep: 40 items at 0.5 give 19, and a coefficient of 0 gives
         // -1, which hides all of them.
-        var count = Mathf.RoundToInt(Variables.Instance.ShelfFillingCoef * _shelfItems.Count) - 1;
+        var targetIndex = Mathf.RoundToInt(Variables.Instance.ShelfFillingCoef * _shelfItems.Count) - 1;
 
         // Moves one item per budget unit, so large changes spread over several frames.
-        while (_remainingArticlesUpdatesForCurrentFrame > 0 && _propsListIndex != count)
+        while (_remainingArticlesUpdatesForCurrentFrame > 0 && _propsListIndex != targetIndex)
         {
 
-            if (_propsListIndex < count)  // Ajout d'éléments
+            if (_propsListIndex < targetIndex)  // Ajout d'éléments
             {
                 _shelfItems[++_propsListIndex].SetActive(true);
             }
@@ -218,7 +218,7 @@ public class Chunk : MonoBehaviour
             _remainingArticlesUpdatesForCurrentFrame--;
         }
 
-        if (_propsListIndex == count)
+        if (_propsListIndex == targetIndex)
         {
             _localShelfFillingCoef = Variables.Instance.ShelfFillingCoef;
         }
