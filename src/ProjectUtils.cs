@@ -48,8 +48,8 @@ public static class ProjectUtils
         while (count > 1)
         {
             count--;
-            int neighbourIndex = random.Next(count + 1);
-            (list[neighbourIndex], list[count]) = (list[count], list[neighbourIndex]);
+            int randomIndex = random.Next(count + 1);
+            (list[randomIndex], list[count]) = (list[count], list[randomIndex]);
         }
     }
 
