@@ -32,15 +32,14 @@ public class PreciseStopwatch
     public double ElapsedSeconds()
     {
         Stop();
-        // A tick is 100 ns, so 10,000,000 ticks make one second; reading the elapsed time also
-        // stops the watch.
-        return (endTime - startTime).Ticks / 10000000.0;
+        // Reading the elapsed time also stops the watch.
+        return (endTime - startTime).Ticks / (double)TimeSpan.TicksPerSecond;
     }
 
     public double ElapsedMs()
     {
         Stop();
-        return (endTime - startTime).Ticks / 10000.0;
+        return (endTime - startTime).Ticks / (double)TimeSpan.TicksPerMillisecond;
     }
 
     public void PrintDoneInSeconds()
