@@ -81,11 +81,11 @@ public class Region : MonoBehaviour
         // Delete obstacles
         while (_obstaclesParent.transform.childCount > 0)
         {
-            GameObject gameObject = _obstaclesParent.transform.GetChild(0).gameObject;
+            GameObject obstacle = _obstaclesParent.transform.GetChild(0).gameObject;
 
-            gameObject.GetComponent<Obstacle>().RemoveReference();
+            obstacle.GetComponent<Obstacle>().RemoveReference();
 
-            WorldManager.Instance.ObstaclesPoolManager.PushBack(gameObject);
+            WorldManager.Instance.ObstaclesPoolManager.PushBack(obstacle);
         }
 
         // Delete checkpoint objects
@@ -152,12 +152,12 @@ public class Region : MonoBehaviour
 
             Vector3 position = new(0f, 0f, transform.position.z + _regionLength);
 
-            GameObject gameObject = WorldManager.Instance.ChunksPoolManager.PullRandom(_chunksParent.transform, position);
+            GameObject chunk = WorldManager.Instance.ChunksPoolManager.PullRandom(_chunksParent.transform, position);
 
-            gameObject.name = $"Chunk {++_chunkID}";
-            gameObject.GetComponent<Chunk>().AddReference();
+            chunk.name = $"Chunk {++_chunkID}";
+            chunk.GetComponent<Chunk>().AddReference();
 
-            _regionLength += gameObject.GetComponent<Chunk>().ChunkLength;
+            _regionLength += chunk.GetComponent<Chunk>().ChunkLength;
         }
     }
 
@@ -178,19 +178,19 @@ public class Region : MonoBehaviour
                 return;
             }
 
-            GameObject gameObject = _chunksParent.transform.GetChild(0).gameObject;
-            float chunkLength = gameObject.GetComponent<Chunk>().ChunkLength;
+            GameObject chunk = _chunksParent.transform.GetChild(0).gameObject;
+            float chunkLength = chunk.GetComponent<Chunk>().ChunkLength;
 
             // Children are ordered oldest first, so the first chunk still reaching ZFarBack ends
             // the loop.
-            if (gameObject.transform.position.z + chunkLength >= WorldManager.Instance.ZFarBack)
+            if (chunk.transform.position.z + chunkLength >= WorldManager.Instance.ZFarBack)
             {
                 return;
             }
 
-            gameObject.GetComponent<Chunk>().RemoveReference();
+            chunk.GetComponent<Chunk>().RemoveReference();
 
-            WorldManager.Instance.ChunksPoolManager.PushBack(gameObject);
+            WorldManager.Instance.ChunksPoolManager.PushBack(chunk);
         }
     }
 
@@ -243,10 +243,10 @@ public class Region : MonoBehaviour
 
             Vector3 position = new(x, 0f, z);
 
-            GameObject gameObject = WorldManager.Instance.ObstaclesPoolManager.PullRandom(_obstaclesParent.transform, position);
+            GameObject obstacle = WorldManager.Instance.ObstaclesPoolManager.PullRandom(_obstaclesParent.transform, position);
 
-            gameObject.name = $"Obstacle {++_obstacleID}";
-            gameObject.GetComponent<Obstacle>().AddReference();
+            obstacle.name = $"Obstacle {++_obstacleID}";
+            obstacle.GetComponent<Obstacle>().AddReference();
 
             _nextObstacleLocalZ += Variables.Instance.ObstacleSpacing;
         }
@@ -259,16 +259,16 @@ public class Region : MonoBehaviour
         {
             if (_obstaclesParent.transform.childCount == 0) { return; }
 
-            GameObject gameObject = _obstaclesParent.transform.GetChild(0).gameObject;
-            float obstacleHalfZ = gameObject.GetComponent<GameObjectAdditionalData>().HalfSize.z;
+            GameObject obstacle = _obstaclesParent.transform.GetChild(0).gameObject;
+            float obstacleHalfZ = obstacle.GetComponent<GameObjectAdditionalData>().HalfSize.z;
 
-            if (gameObject.transform.position.z + obstacleHalfZ >= WorldManager.Instance.ZFarBack)
+            if (obstacle.transform.position.z + obstacleHalfZ >= WorldManager.Instance.ZFarBack)
             {
                 return;
             }
 
-            gameObject.GetComponent<Obstacle>().RemoveReference();
-            WorldManager.Instance.ObstaclesPoolManager.PushBack(gameObject);
+            obstacle.GetComponent<Obstacle>().RemoveReference();
+            WorldManager.Instance.ObstaclesPoolManager.PushBack(obstacle);
         }
     }
 
@@ -305,10 +305,10 @@ public class Region : MonoBehaviour
     {
         for (int i = _obstaclesParent.transform.childCount - 1; i >= 0; i--)
         {
-            GameObject gameObject = _obstaclesParent.transform.GetChild(i).gameObject;
+            GameObject obstacle = _obstaclesParent.transform.GetChild(i).gameObject;
 
-            gameObject.GetComponent<Obstacle>().RemoveReference();
-            WorldManager.Instance.ObstaclesPoolManager.PushBack(gameObject);
+            obstacle.GetComponent<Obstacle>().RemoveReference();
+            WorldManager.Instance.ObstaclesPoolManager.PushBack(obstacle);
         }
 
         _obstacleID = 0;
